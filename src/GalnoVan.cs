@@ -198,7 +198,10 @@ namespace De.Lantavo.GraphicsEngine
         [LantavoTraceEntryExit]
         private void OnGraphicsCoreManagerExecutingCommandMultipagePs(object sender, LantavoExecutingCommandMultipagePsEventArgs e)
         {
-            OnExecutingCommandMultipagePs(new LantavoExecutingCommandMultipagePsEventArgs(e.Command, e.PageFilePath, e.PageIndex));
+            var eventArgs = new LantavoExecutingCommandMultipagePsEventArgs(e.Command, e.PageFilePath, e.PageIndex);
+            OnExecutingCommandMultipagePs(eventArgs);
+            // The core reads DoInterrupt on its own args, so a handler's request is handed back.
+            e.DoInterrupt = eventArgs.DoInterrupt;
 
             // Page output also restarts the timer, so while pages keep arriving the retry is
             // pushed back by another 200 ms each time.
@@ -311,13 +314,14 @@ namespace De.Lantavo.GraphicsEngine
                 // propagates unchanged and leaves the instance uninitialized.
                 throw new InvalidOperationException("Graphics core failed to initialize", ex);
             }
-            // The flag is set before the queue exists; a call arriving in between would pass the
-            // check and meet a null queue.
-            _initialized = true;
-
             // Each command is its own priority key, so ordering comes from how LantavoGffCommand
-            // compares.
-            _priorityQueue = new LantavoPrioritizedCollection<LantavoGffCommand, LantavoGffCommand>(x => x);
+            // compares. A queue that Stop left is kept for the new cores.
+            if (_priorityQueue == null)
+            {
+                _priorityQueue = new LantavoPrioritizedCollection<LantavoGffCommand, LantavoGffCommand>(x => x);
+            }
+
+            _initialized = true;
 
             LantavoTracer.TraceInfo("Creating {0} GFF Cores -> success.", numberOfGraphicsCores);
         }
