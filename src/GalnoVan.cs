@@ -604,8 +604,17 @@ namespace De.Lantavo.GraphicsEngine
             _initialized = false;
 
             // The queue and timer are kept, so after Initialize is called again, queued commands
-            // are not run until the timer restarts.
-            StopGraphicsCoreManager();
+            // are not run until the timer restarts. The queue lock lets a running
+            // ProcessNextCommand finish before the core manager is disposed.
+            this._priorityQueueLock.EnterWriteLock();
+            try
+            {
+                StopGraphicsCoreManager();
+            }
+            finally
+            {
+                this._priorityQueueLock.ExitWriteLock();
+            }
         }
 
         public void RequestCoreForScanner()

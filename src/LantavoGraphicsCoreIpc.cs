@@ -539,7 +539,7 @@ namespace De.Lantavo.GraphicsEngine
                this.OnScannerStatusReceived(new LantavoScannerStatusEventArgs(saveReply.ScannerStatus));
                this.OnExecutingCommandFinished(new LantavoExecutingCommandEventArgs(command, null));
                this.UnregisterGffCommand(command);
-               this.ResetCoreForNextCommand();
+               this.ResetCoreForNextCommand(command);
             }
             else if (replyCommand is LantavoIpcReplyHistogramFinished)
             {
@@ -549,7 +549,7 @@ namespace De.Lantavo.GraphicsEngine
                LantavoTracer.TraceInfo("Finished GFF call to engine {0} of type {1} taking {2}", this.Id, command.CommandType, command.ExecutionTime);
 
                this.UnregisterGffCommand(command);
-               this.ResetCoreForNextCommand();
+               this.ResetCoreForNextCommand(command);
             }
             else if (replyCommand is LantavoIpcReplyCommandFinished)
             {
@@ -595,7 +595,7 @@ namespace De.Lantavo.GraphicsEngine
                   }
 
                   this.UnregisterGffCommand(command);
-                  this.ResetCoreForNextCommand();
+                  this.ResetCoreForNextCommand(command);
                }
                finally
                {
@@ -610,7 +610,7 @@ namespace De.Lantavo.GraphicsEngine
                   var saveReply = (LantavoIpcReplyError)replyCommand;
                   this.OnExecutingCommandError(new LantavoExecutingCommandEventArgs(command, saveReply.Error));
                   this.UnregisterGffCommand(command);
-                  this.ResetCoreForNextCommand();
+                  this.ResetCoreForNextCommand(command);
                }
                finally
                {
@@ -639,7 +639,7 @@ namespace De.Lantavo.GraphicsEngine
                      this.OnSizeDetectFinished(eventArgs);
                      this.OnExecutingCommandFinished(new LantavoExecutingCommandEventArgs(command, null));
                      this.UnregisterGffCommand(command);
-                     this.ResetCoreForNextCommand();
+                     this.ResetCoreForNextCommand(command);
                   }
                   finally
                   {
@@ -664,9 +664,17 @@ namespace De.Lantavo.GraphicsEngine
       /// <summary>
       /// Resets the core for next command.
       /// </summary>
+      /// <param name="finishedCommand">The command that has ended.</param>
       [LantavoTraceEntryExit]
-      private void ResetCoreForNextCommand()
+      private void ResetCoreForNextCommand(LantavoGffCommand finishedCommand)
       {
+         // A finished-event subscriber may already have handed this core its next command; that
+         // command and its Guid stay.
+         if (this.CurrentCommand != finishedCommand)
+         {
+            return;
+         }
+
          // The Guid and the command are cleared together, so later stray replies find no current
          // command.
          this._currentCommandGuid = Guid.Empty;

@@ -166,6 +166,14 @@ namespace De.Lantavo.GraphicsEngine.Tests
       {
          _galnoVan.Initialize(1, false, null, _folder, false);
          string file = Write(Pages(10));
+         // The next command starts from inside the finished event, on the core that just became free.
+         _galnoVan.ExecutingCommandFinished += (sender, e) =>
+         {
+            if ("long".Equals(e.Command.CommandParameter.Tag))
+            {
+               _galnoVan.ProcessNextCommand();
+            }
+         };
          _galnoVan.AddCommandFromParameter(Traced(new LantavoGffCommandParameterEngineCall(LantavoGffCommandType.GffCall) { FilePath = file, JobRank = 9 }, "long"));
          WaitFor("run long");
          foreach (var (name, rank) in new[] { ("A", 5), ("B", 1), ("C", 5) })
