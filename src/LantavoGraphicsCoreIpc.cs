@@ -123,7 +123,7 @@ namespace De.Lantavo.GraphicsEngine
       public event EventHandler<LantavoExecutingCommandEventArgs> ExecutingCommandError;
 
       /// <summary>
-      /// Occurs when [executing command accounting].
+      /// Occurs when [executing command cost tracking].
       /// </summary>
       public event EventHandler<LantavoExecutingCommandCostTrackingEventArgs> ExecutingCommandCostTracking;
 
@@ -295,7 +295,7 @@ namespace De.Lantavo.GraphicsEngine
       /// Raises the <see cref="ExecutingCommandCostTracking" /> event.
       /// </summary>
       /// <param name="e">The event data.</param>
-      private void OnExecutingCommandAccounting(LantavoExecutingCommandCostTrackingEventArgs e)
+      private void OnExecutingCommandCostTracking(LantavoExecutingCommandCostTrackingEventArgs e)
       {
          LantavoNewToolsPortable.Raise(this.ExecutingCommandCostTracking, this, e);
       }
@@ -529,7 +529,7 @@ namespace De.Lantavo.GraphicsEngine
             else if (replyCommand is LantavoIpcReplyCostTrackingData)
             {
                var saveReply = (LantavoIpcReplyCostTrackingData)replyCommand;
-               this.OnExecutingCommandAccounting(new LantavoExecutingCommandCostTrackingEventArgs(command, saveReply.CostTrackingData, saveReply.PrintObjectId));
+               this.OnExecutingCommandCostTracking(new LantavoExecutingCommandCostTrackingEventArgs(command, saveReply.CostTrackingData, saveReply.PrintObjectId));
             }
             else if (replyCommand is LantavoIpcReplyScannerStatus)
             {
